@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MilestoneHeader : MonoBehaviour {
+  
+  public UnityEngine.UI.Text title;
+}

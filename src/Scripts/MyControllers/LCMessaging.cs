@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class LCMessaging {
+
+    public static void tryTestInvite(MonoBehaviour sender) {
+
+    }
+}
