@@ -57,6 +57,7 @@ public class GameBuilder : MonoBehaviour {
     LCAnalytics.Event (LCAnalytics.catPageView, evCat, "Start");
     curState = GBState.NONE;
     errorsg.gameObject.SetActive (false);
+    curRestState = GBRestState.SETUP;
   }
   
   void Update () {

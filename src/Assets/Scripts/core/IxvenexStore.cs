@@ -77,6 +77,7 @@ public class IxvenexStore : MonoBehaviour {
         }
 		
 		LoadUpgradeCells();
+		LoadThemeCells();
 		LoadCashPurchases();
         updateAvailableCurrenciesDisplay();
 	}
