@@ -19,7 +19,7 @@ public class IxvenexSettings : MonoBehaviour {
 
   public static void Show(Landing sender) {
     LCAnalytics.Event (evCat, "Show");
-    SceneManager.LoadScene (evCat, LoadSceneMode.Additive);
+    SceneManager.LoadScene ("IxvenexSettings", LoadSceneMode.Additive);
   }
 
   void Start() {
@@ -40,7 +40,7 @@ public class IxvenexSettings : MonoBehaviour {
   public void actClose() {
     LCAnalytics.Event (evCat, LCAnalytics.acClick, "Close");
     PhAudioEffects.Play (PhAudioEffects.EffectID.BTN_1);
-    SceneManager.UnloadSceneAsync (evCat);
+    SceneManager.UnloadSceneAsync ("IxvenexSettings");
   }
 
   void updateView() {
