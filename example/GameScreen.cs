@@ -9,7 +9,6 @@ public static class GameScreen
     {
         var sb = new StringBuilder();
         foreach (var notice in EnginePlayer.Notices) sb.AppendLine("* " + notice);
-        EnginePlayer.Notices.Clear();
         var buttons = Pressable();
         foreach (var scene in EnginePlayer.LoadedScenes.Append("DontDestroyOnLoad"))
         {

@@ -35,6 +35,7 @@ public static class Program
             else if (line.Length > 0 && !GameScreen.Press(line)) Console.WriteLine("(no button '" + line + "' to press)");
             RunFrames(0.3f);
             Console.WriteLine(GameScreen.Render());
+            EnginePlayer.Notices.Clear();
         }
     }
 

@@ -139,6 +139,7 @@ public static class Scenes
         upgrade.btnExpand = Btn(upgrade.topView.transform, "actSwapExpandedState", upgrade).gameObject;
         upgrade.bottomView = Obj("bottomView", upgrade.transform);
         upgrade.textDetail = Label(upgrade.bottomView.transform, "textDetail", "");
+        Btn(upgrade.bottomView.transform, "actShrink", upgrade);
         upgrade.levels = Obj("levels", upgrade.transform);
         for (int i = 1; i <= 8; i++) Child<Image>(upgrade.levels.transform, "level" + i);
         Fill(upgrade);

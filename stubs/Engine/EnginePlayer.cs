@@ -53,6 +53,7 @@ namespace UnityEngine
             Facebook.Unity.AccessToken.CurrentAccessToken = null;
             Advertisements.Advertisement.isInitialized = false;
             Purchasing.StandInStore.paid = false;
+            GoogleAnalyticsV4.instance = null;
         }
 
         /** One frame: pending scene loads, Awake, Start, Update, coroutines, audio, then the destroys that are due. */
