@@ -74,6 +74,7 @@ public class JobTests
         Assert.True(Game.Shows("[Hindi]"));
         Assert.False(Game.Shows("Tamil"));
         Game.Press("English");
+        Assert.Equal("BTN_2", Game.Find<PhAudioEffects>().effectsSource.oneShots.Single().clip.name);
         Game.Press("eraNext");
         Assert.True(Game.Shows("[toast Middle] Select atleast 1 era"));
         Game.Run(2f);

@@ -38,10 +38,6 @@ public class LCInApp : IStoreListener {
     }
 
     public static void BuyProductID(string productID) {
-        if (storeController == null) {
-            LCAnalytics.Event(evCat, "Buy", "Not Initialized");
-            return;
-        }
         LCAnalytics.Event(evCat, "Buy", productID);
         storeController.InitiatePurchase(productID);
     }
