@@ -102,9 +102,9 @@ public class RulesTests
     [Fact]
     public void Quiz_FailedLevelFetch_FallsBackToSampleQuestions_ElseThreeTriesThenGameOverWithError()
     {
-        QuizOnMissingLevel();
-        Playing();
-        Assert.Equal("Sample Song One", Game.Text("qn1"));
+        var quiz = QuizOnMissingLevel();
+        Game.Until(() => quiz.qn1.text.Length > 0);
+        Assert.Equal("Sample Song One", quiz.qn1.text);
 
         QuizOnMissingLevel().qnsSampleData = new TextAsset("");
         Game.Until(() => EnginePlayer.LoadedScenes.Contains("GameOver"));
