@@ -13,7 +13,8 @@ public static class GameScreen
         foreach (var scene in EnginePlayer.LoadedScenes.Append("DontDestroyOnLoad"))
         {
             var lines = new List<string>();
-            foreach (var go in EnginePlayer.SceneObjects(scene).Where(g => g.activeInHierarchy))
+            var objects = EnginePlayer.SceneObjects(scene).ToList();
+            foreach (var go in objects.Where(g => g.activeInHierarchy))
             {
                 var text = go.GetComponent<Text>();
                 if (go.GetComponent<AlertToast>() is AlertToast toast) lines.Add("[toast " + toast.position + "] " + OneLine(text.text));
@@ -25,7 +26,7 @@ public static class GameScreen
                     foreach (var shot in audio.oneShots) lines.Add($"audio {go.name}: {shot.clip.name} (once)");
                 }
             }
-            var pressable = buttons.Where(b => EnginePlayer.SceneObjects(scene).Contains(b.button.gameObject)).Select(b => "[" + b.label + Caption(b.button) + "]");
+            var pressable = buttons.Where(b => objects.Contains(b.button.gameObject)).Select(b => "[" + b.label + Caption(b.button) + "]");
             if (pressable.Any()) lines.Add("buttons: " + string.Join(" ", pressable));
             if (lines.Count > 0) sb.AppendLine("== " + scene).AppendLine("  " + string.Join("\n  ", lines));
         }

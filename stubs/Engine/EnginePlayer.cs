@@ -63,7 +63,7 @@ namespace UnityEngine
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
             ApplySceneOps();
-            foreach (var go in scenes.Concat(new[] { keptScene }).SelectMany(s => s.roots).ToList()) AwakeTree(go);
+            foreach (var go in AllScenes.SelectMany(s => s.roots).ToList()) AwakeTree(go);
             var behaviours = ActiveBehaviours().ToList();
             foreach (var mb in behaviours.Where(b => !b.started))
             {
@@ -92,12 +92,15 @@ namespace UnityEngine
             foreach (var mb in ActiveBehaviours().ToList()) Call(mb, "OnApplicationPause", paused);
         }
 
-        public static IEnumerable<GameObject> AllObjects() =>
-            scenes.Concat(new[] { keptScene }).SelectMany(s => s.roots).ToList().SelectMany(r => r.transform.Walk()).Select(t => t.gameObject);
+        static IEnumerable<SceneData> AllScenes => scenes.Append(keptScene).ToList();
+
+        static IEnumerable<GameObject> ObjectsOf(IEnumerable<SceneData> of) =>
+            of.SelectMany(s => s.roots).ToList().SelectMany(r => r.transform.Walk()).Select(t => t.gameObject);
+
+        public static IEnumerable<GameObject> AllObjects() => ObjectsOf(AllScenes);
 
         /** Objects of one loaded scene (its roots and their children). */
-        public static IEnumerable<GameObject> SceneObjects(string sceneName) =>
-            scenes.Concat(new[] { keptScene }).Where(s => s.name == sceneName).SelectMany(s => s.roots).ToList().SelectMany(r => r.transform.Walk()).Select(t => t.gameObject);
+        public static IEnumerable<GameObject> SceneObjects(string sceneName) => ObjectsOf(AllScenes.Where(s => s.name == sceneName));
 
         /** Takes a just-made object out of the scene so that it serves as a prefab: never updated, only instantiated. */
         public static GameObject AsPrefab(GameObject go)
