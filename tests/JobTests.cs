@@ -106,9 +106,15 @@ public class JobTests
         Game.Answer(quiz, true);
         Assert.Equal(possible.ToString(), Game.Text("coinsTxt"));
         Assert.Equal(((Color)new Color32(0, 184, 255, 240)).ToString(), EnginePlayer.AllObjects().Select(g => g.GetComponent<LevelProgressFiller>()).Last(f => f != null).GetComponent<Image>().color.ToString());
+        int coins = possible;
+        var noLink = QnsModel.cachedData[0].questions[2];
+        noLink.url = ""; // nothing to play: answered right for the player, with no coins
         for (int i = 1; i < 8; i++)
         {
+            if (i == 2) continue;
             Playing();
+            if (i == 1) coins += int.Parse(Game.Text("coinsPossText").Substring(2));
+            if (i == 3) Assert.Equal((coins.ToString(), noLink.correctOptionId), (Game.Text("coinsTxt"), noLink.selectedOption));
             if (i == 4) Assert.Equal("Level 2", Game.Text("qnTitle"));
             Game.Answer(quiz, true);
         }

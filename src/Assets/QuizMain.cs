@@ -388,8 +388,8 @@ public class QuizMain : MonoBehaviour {
             ShowNextQuestion();
 			break;
 		case ScreenState.AUDIO_LOAD_PLAYER_STREAM:
-			PlayQuizMusic (qnIndex);
             nextState = ScreenState.AUDIO_LOAD_MANAGEMENT;
+			PlayQuizMusic (qnIndex);
 			break;
 		case ScreenState.AUDIO_LOAD_MANAGEMENT:
 			UpdateAudioStarting ();
@@ -609,6 +609,8 @@ public class QuizMain : MonoBehaviour {
 		QnsModel.Branch qnBranch = myListData.questions [index];
         if (qnBranch.url == null || !qnBranch.url.StartsWith("http")) { //Validation
             LCAnalytics.Event(evName, "Music URL INVALID");
+			UpdateCoinsPoss (0);
+			curState = ScreenState.AUDIO_FINISHED; // nothing to play: answered as after the song
 			actAnswerSelected (qnBranch.correctOptionId);
 			return;
 		}
