@@ -40,6 +40,8 @@ public class JobTests
     public void Job02_SignIn_SyncsDeviceDataAcrossDevices()
     {
         Game.Start(skipLogin: false);
+        LCFirebase.AuthLogin(); // no Facebook session yet: ignored
+        Assert.Equal("", LCFirebase.AuthUserID());
         Game.Press("actFacebookLogin");
         Game.Until(() => LCFirebase.isLoggedInSessionEstablished);
         string user = LCFirebase.AuthUserID();

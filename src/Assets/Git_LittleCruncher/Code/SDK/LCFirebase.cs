@@ -67,7 +67,7 @@ public static class LCFirebase
 	static public void AuthLogin()
 	{
 		Debug.Log("DbConnect()");
-		string accessToken=AccessToken.CurrentAccessToken.TokenString;
+		string accessToken=AccessToken.CurrentAccessToken?.TokenString;
 		
 		if (string.IsNullOrEmpty(accessToken))
 		{
