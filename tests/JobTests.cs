@@ -389,15 +389,22 @@ public class JobTests
         bar.mainText = bar.gameObject.AddComponent<Text>();
         bar.loadingBar = bar.gameObject.AddComponent<Image>();
         bar.cdAnimator = bar.gameObject.AddComponent<Animator>();
-        bool finished = false;
-        bar.TimerFinished(() => finished = true);
+        int finished = 0;
+        bar.TimerFinished(() => finished++);
         bar.ShowAndStart(1f);
         Game.Run(0.5f);
-        Assert.False(finished);
+        Assert.Equal(0, finished);
         Assert.InRange(bar.loadingBar.fillAmount, 0.4f, 0.6f);
         Game.Run(0.6f);
-        Assert.True(finished);
+        Assert.Equal(1, finished);
         Assert.False(bar.gameObject.activeSelf);
+        bar.hideOnDeactivate = false; // stays shown: called back once, and stopped, no NaN fill
+        bar.ShowAndStart(0.2f);
+        Game.Run(0.5f);
+        bar.Stop();
+        Game.Run(0.1f);
+        Assert.Equal(2, finished);
+        Assert.False(float.IsNaN(bar.loadingBar.fillAmount));
 
         var receiver = new GameObject("ButtonController").AddComponent<Receiver>();
         var category = new GameObject("Play");

@@ -10,6 +10,7 @@ public class LCProgressBar : MonoBehaviour {
 	public Animator cdAnimator;
 	
 	System.Action timeFinishedCallback;
+	bool isTimeFinishedCalled;
 	public float startTime;
 
 	public enum ProgreeBarType
@@ -57,12 +58,13 @@ public class LCProgressBar : MonoBehaviour {
 				this.gameObject.SetActive(false);				
 			}
 
-			if(timeFinishedCallback!=null){
+			if(timeFinishedCallback!=null && !isTimeFinishedCalled){
+				isTimeFinishedCalled = true;
 				timeFinishedCallback();
 			}
 		}
 
-		if(loadingBar.isActiveAndEnabled)
+		if(loadingBar.isActiveAndEnabled && totalDuration > 0)
 		{
 			if(barType==ProgreeBarType.CIRCLE1){
 				loadingBar.fillAmount= (totalDuration-currentAmount)/totalDuration;
@@ -74,12 +76,14 @@ public class LCProgressBar : MonoBehaviour {
 	
 	public void ShowAndStart(){
 		currentAmount=0;
+		isTimeFinishedCalled = false;
 		gameObject.SetActive(true);
 	}
 
 	public void ShowAndStart(float duration){
 		totalDuration = duration;
 		currentAmount=0;
+		isTimeFinishedCalled = false;
 		gameObject.SetActive(true);
 	}
 	
