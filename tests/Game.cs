@@ -20,6 +20,7 @@ public static class Game
 
     static Game()
     {
+        Environment.SetEnvironmentVariable("IXVENEX_SECRET", "secret-of-the-tests"); // signed with the setting on both sides
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;

@@ -10,7 +10,10 @@ namespace QuisicalServer;
 
 public class GameServer
 {
-    const string AppId = "YOUR_APP_ID", Secret = "YOUR_SECRET", AuthPrefix = "HmacSHA512 Ixvenex:";
+    const string AuthPrefix = "HmacSHA512 Ixvenex:";
+    // The request-signing pair, from the game's settings (IXVENEX_APP_ID, IXVENEX_SECRET) with the same placeholders
+    static readonly string AppId = Setting("IXVENEX_APP_ID", "YOUR_APP_ID"), Secret = Setting("IXVENEX_SECRET", "YOUR_SECRET");
+    static string Setting(string name, string defaultValue) => Environment.GetEnvironmentVariable(name) is string v && v.Length > 0 ? v : defaultValue;
 
     readonly HttpListener listener = new HttpListener();
     readonly string dataDir = Path.Combine(AppContext.BaseDirectory, "data");

@@ -50,8 +50,8 @@ public static class CrudUtil
 
     public static string encryptedVal(Uri uri, string date, string random)
     {
-        var appID = "YOUR_APP_ID";
-        var secret = "YOUR_SECRET";
+        var appID = PhServerConstants.APP_ID;
+        var secret = PhServerConstants.SECRET;
 
         string stringToSign = "GET" + "\n" +
                                 uri.Scheme + "\n" +
