@@ -108,8 +108,10 @@ public static class LCAnalytics {
         if (value != 0) {
             if (eventParams == null) {
                 eventParams = new Dictionary<string, object>();
+            } else {
+                eventParams = new Dictionary<string, object>(eventParams); // the caller's stays as it was
             }
-            eventParams.Add("value", value.ToString());
+            eventParams["value"] = value.ToString();
         }
 
         if (eventParams == null) {
