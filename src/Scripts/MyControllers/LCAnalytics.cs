@@ -115,7 +115,7 @@ public static class LCAnalytics {
         }
 
         if (eventParams == null) {
-            UnityEngine.Analytics.Analytics.CustomEvent(category + ": " + action);
+            UnityEngine.Analytics.Analytics.CustomEvent(eventName);
         } else {
             UnityEngine.Analytics.Analytics.CustomEvent(eventName, eventParams);
         }
