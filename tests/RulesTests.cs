@@ -173,9 +173,9 @@ public class RulesTests
     public void Analytics_NamesCleanedToEachServicesRules()
     {
         Assert.Equal("Store_Buy_coins_1", LCFirebase.CleanFirebaseEventName("Store: Buy: coins-1"));
-        Assert.Equal(38, LCFirebase.CleanFirebaseEventName(new string('a', 45)).Length);
+        Assert.Equal(40, LCFirebase.CleanFirebaseEventName(new string('a', 45)).Length);
         Assert.Equal(21, LCFirebase.CleanFirebaseParamValue(new string('x', 30)).Length);
         Assert.Equal("Store Buy coins 1", LCAnalytics.CleanFBEventName("Store: Buy: coins-1"));
-        Assert.Equal(38, LCAnalytics.CleanFBEventName(new string('b', 50)).Length);
+        Assert.Equal(40, LCAnalytics.CleanFBEventName(new string('b', 50)).Length);
     }
 }

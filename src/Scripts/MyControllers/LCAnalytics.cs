@@ -148,8 +148,8 @@ public static class LCAnalytics {
         string temp = Regex.Replace(str, "[^0-9a-zA-Z]+", " ");
 
         //max 40 characters
-        if (temp.Length > 39) {
-            temp = temp.Substring(0 , 38);
+        if (temp.Length > 40) {
+            temp = temp.Substring(0 , 40);
         }
 
         return temp;

@@ -169,8 +169,8 @@ public static class LCFirebase
 
 	static public string CleanFirebaseEventName(string str){
 		string cleanStr = Regex.Replace (str, @"[^0-9a-zA-Z]+", "_"); //removing special characters/punctuations including space
-		if (cleanStr.Length > 39) {
-			cleanStr=cleanStr.Substring (0, 38);
+		if (cleanStr.Length > 40) {
+			cleanStr=cleanStr.Substring (0, 40);
 		}
 		return cleanStr;
 	}
