@@ -157,6 +157,15 @@ namespace UnityEngine
     {
         public int width, height;
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
+
+        /** Takes the width and height of a PNG; false for anything else. */
+        public bool LoadImage(byte[] b)
+        {
+            if (b.Length < 24 || b[1] != 'P' || b[2] != 'N' || b[3] != 'G') return false;
+            int Read(int at) => b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3];
+            (width, height) = (Read(16), Read(20));
+            return true;
+        }
     }
 
     public class Sprite : Object

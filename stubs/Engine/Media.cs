@@ -61,7 +61,7 @@ namespace UnityEngine
         }
     }
 
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         readonly Task<(byte[] body, string error)> request;
@@ -109,6 +109,9 @@ namespace UnityEngine
                 return new Texture2D(Read(16), Read(20));
             }
         }
+
+        /** Nothing native is held here to release. */
+        public void Dispose() { }
 
         /** Loading until the download ends, then Loaded with the MP3's length, or Failed. */
         public AudioClip audioClip => clip ??= new AudioClip(Path.GetFileName(url), () =>

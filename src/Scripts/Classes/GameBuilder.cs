@@ -538,16 +538,19 @@ public class GameBuilder : MonoBehaviour {
     }
     WWW imageURLWWW = new WWW(url);
     yield return imageURLWWW;
-    if (imageURLWWW.texture != null) {
+    Texture2D texture = new Texture2D(2, 2);
+    if (imageURLWWW.error == null && texture.LoadImage(imageURLWWW.bytes)) {
       LCAnalytics.ApiEvent(evCat, "Icon Success");
       Sprite tmpSprite = new Sprite();
-      tmpSprite = Sprite.Create(imageURLWWW.texture, 
-                                new Rect(0, 0, imageURLWWW.texture.width,imageURLWWW.texture.height),
+      tmpSprite = Sprite.Create(texture, 
+                                new Rect(0, 0, texture.width,texture.height),
                                 Vector2.zero);
       imageComponent.sprite = tmpSprite;
     } else {
+      Destroy(texture);
       LCAnalytics.ApiEvent(evCat, "Icon Error2");
     }
+    imageURLWWW.Dispose();
     yield return null;
   }
 }
