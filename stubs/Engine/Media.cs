@@ -98,18 +98,6 @@ namespace UnityEngine
         public byte[] bytes => isDone ? request.Result.body : new byte[0];
         public string text => Encoding.UTF8.GetString(bytes);
 
-        /** Width and height of a PNG; null until done, on an error, or for anything else. */
-        public Texture2D texture
-        {
-            get
-            {
-                var b = bytes;
-                if (error != null || b.Length < 24 || b[1] != 'P' || b[2] != 'N' || b[3] != 'G') return null;
-                int Read(int at) => b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3];
-                return new Texture2D(Read(16), Read(20));
-            }
-        }
-
         /** Nothing native is held here to release. */
         public void Dispose() { }
 

@@ -43,12 +43,18 @@ public class SongDetailCell : MonoBehaviour{
             WWW imageURLWWW = new WWW(url);
             yield return(imageURLWWW);
 
-            if (imageURLWWW.texture != null)
+            Texture2D texture = new Texture2D(2, 2);
+            if (imageURLWWW.error == null && texture.LoadImage(imageURLWWW.bytes))
             {
                 Sprite tempSprite = new Sprite();
-                tempSprite = Sprite.Create(imageURLWWW.texture, new Rect(0, 0, imageURLWWW.texture.width, imageURLWWW.texture.height), Vector3.zero);
+                tempSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector3.zero);
                 imageComponent.sprite = tempSprite;
             }
+            else
+            {
+                Destroy(texture);
+            }
+            imageURLWWW.Dispose();
 
             yield return (null);
         }
