@@ -227,6 +227,7 @@ public class GameBuilder : MonoBehaviour {
     } else {
       Debug.Log("WWW Error: "+ www.error); LCAnalytics.ApiEvent(evAction,"Error WWW");
     }
+    www.Dispose();
     UpdateLoadingStatus (false);
     if (!isSuccess) {
       apiRetries++; curRestState = GBRestState.LANGUAGE_API;

@@ -80,6 +80,7 @@ public class LanguageModel{
             Debug.Log("WWW Error: " + www.error);
 			LCAnalytics.ApiEvent( evAction, "Error WWW" );
         }
+        www.Dispose();
         isLoading = false;
     }
 }
