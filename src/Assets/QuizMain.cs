@@ -733,6 +733,7 @@ public class QuizMain : MonoBehaviour {
 			LCAnalytics.ApiEvent (evName, "Error WWW", eventParams);
 			HandleEditorStateFallBackCase();
 		}
+		www.Dispose();
 		this.UpdateAPILoadingIndicator (false);
 	}
 
