@@ -319,6 +319,7 @@ public static class DeviceDataModel
             }catch (Exception e){
                 Debug.Log("DecryptDeviceData(): Exception thrown : " + e);
                 root = new DeviceStorage();
+                root.PI = null; // nothing was read: no player's data
             }
         }
         return root;
