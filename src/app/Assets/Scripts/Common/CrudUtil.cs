@@ -64,6 +64,7 @@ public static class CrudUtil
         HMAC hmac = new HMACSHA512(secretBytes);
         byte[] stringToSignBytes = Encoding.ASCII.GetBytes(stringToSign);
         byte[] hash = hmac.ComputeHash(stringToSignBytes);
+        hmac.Dispose();
         String testString = Convert.ToBase64String(hash);
         return testString;
     }
