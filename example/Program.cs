@@ -21,6 +21,7 @@ public static class Program
 
         RunFrames(1f);
         Console.WriteLine(GameScreen.Render());
+        EnginePlayer.Notices.Clear();
         while (!input.IsCompleted)
         {
             if (!input.TryTake(out var line, (int)(FrameTime * 1000)))
