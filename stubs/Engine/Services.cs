@@ -37,7 +37,7 @@ namespace UnityEngine.Advertisements
         public static bool isSupported => true;
         public static bool isInitialized { get; internal set; }
         public static void Initialize(string gameId) => isInitialized = true;
-        public static bool IsReady() => isInitialized;
+        public static bool IsReady(string placementId) => isInitialized;
         public static void Show(string placementId, ShowOptions options) => options?.resultCallback?.Invoke(ShowResult.Finished);
     }
 }

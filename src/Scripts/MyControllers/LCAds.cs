@@ -28,7 +28,7 @@ public static class LCAds {
         }
 
         float waitTime = 0.0f;
-        while (!(Advertisement.isInitialized && Advertisement.IsReady())) {
+        while (!(Advertisement.isInitialized && Advertisement.IsReady(adZoneName))) {
             if (waitTime > 15.0f) {
                 LCAnalytics.Event(eventCategory, eventAction, "TimeOut", logParams);
                 yield break;

@@ -175,7 +175,7 @@ public class Landing : MonoBehaviour
             {
                 if (Advertisement.isInitialized)
                 {
-                    if (Advertisement.IsReady())
+                    if (Advertisement.IsReady(adZoneName))
                     {
                         if (shouldShowToo)
                         {
