@@ -202,6 +202,7 @@ namespace UnityEngine
         static void Remove(Object obj)
         {
             if (obj.destroyed) return;
+            if (!(obj is GameObject || obj is Component)) { obj.destroyed = true; return; } // an asset, such as a texture
             if (obj is Component c && !(obj is Transform))
             {
                 c.destroyed = true;
