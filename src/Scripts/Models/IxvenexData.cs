@@ -107,7 +107,7 @@ public static class IxvenexData {
     public static void ResetData() {
         LCAnalytics.Event(evName, "Reset");
         DeviceDataModel.ResetCurDeviceData();
-        foreach (string itemID in InAppCons.producstData.Keys) {
+        foreach (string itemID in InAppCons.productsData.Keys) {
             PlayerPrefs.SetInt(itemID, 0);
         }
         PlayerPrefs.Save();

@@ -25,7 +25,7 @@ public class LCInApp : IStoreListener {
     void InitializePurchasing() {
         LCAnalytics.Event(evCat, "Initialize", "Start");
         ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
-        foreach (InAppProduct product in InAppCons.producstData.Values) {
+        foreach (InAppProduct product in InAppCons.productsData.Values) {
             if (product.IsCashPurchase) {
                 builder.AddProduct(product.productID, product.productType);
             }
@@ -63,7 +63,7 @@ public class LCInApp : IStoreListener {
         LCAnalytics.Event(evCat, "Initialize", "Success");
         storeController = controller;
         storeExtensions = extensions;
-        foreach (InAppProduct product in InAppCons.producstData.Values) {
+        foreach (InAppProduct product in InAppCons.productsData.Values) {
             if (product.IsCashPurchase) {
                 product.storeData = controller.products.WithID(product.productID);
             }

@@ -38,14 +38,14 @@ public static class InAppCons{
 
 	public const string PID_COINS_DOUBLE = "ixvenex.coins.2x";
 	
-	private static Dictionary<string, InAppProduct> _producstData;
+	private static Dictionary<string, InAppProduct> _productsData;
 
-	public static Dictionary<string, InAppProduct> producstData { 
+	public static Dictionary<string, InAppProduct> productsData { 
 		get { 
-			if( _producstData == null ) {
+			if( _productsData == null ) {
 				BuildProductsInfo();
 			}
-			return _producstData;
+			return _productsData;
 		} 
 	}
 	public static int SpecialUpgradeRewardCount( long level ){
@@ -87,52 +87,52 @@ public static class InAppCons{
 		else{ return "Fully upgraded"; }
 	}
 	private static void BuildProductsInfo(){
-		_producstData = new Dictionary<string, InAppProduct>();
+		_productsData = new Dictionary<string, InAppProduct>();
 
-		_producstData.Add(PID_HEART, new InAppProduct(PID_HEART, "Heart", InAppProduct.Category.UPGRADE, 0));
-        _producstData.Add(PID_WAND, new InAppProduct(PID_WAND, "Magic Wand", InAppProduct.Category.UPGRADE, 0));
-		_producstData.Add(PID_MIRROR, new InAppProduct(PID_MIRROR, "Magic Mirror", InAppProduct.Category.UPGRADE, 0));
-		_producstData.Add(PID_RESURRECT, new InAppProduct(PID_RESURRECT, "Resurrect", InAppProduct.Category.UPGRADE, 0));
+		_productsData.Add(PID_HEART, new InAppProduct(PID_HEART, "Heart", InAppProduct.Category.UPGRADE, 0));
+        _productsData.Add(PID_WAND, new InAppProduct(PID_WAND, "Magic Wand", InAppProduct.Category.UPGRADE, 0));
+		_productsData.Add(PID_MIRROR, new InAppProduct(PID_MIRROR, "Magic Mirror", InAppProduct.Category.UPGRADE, 0));
+		_productsData.Add(PID_RESURRECT, new InAppProduct(PID_RESURRECT, "Resurrect", InAppProduct.Category.UPGRADE, 0));
 
-		_producstData.Add(PID_THEME1, new InAppProduct(PID_THEME1, "Theme Default", InAppProduct.Category.THEME, 0));
-		_producstData.Add(PID_THEME2, new InAppProduct(PID_THEME2, "Theme Sona", InAppProduct.Category.THEME, 0));
+		_productsData.Add(PID_THEME1, new InAppProduct(PID_THEME1, "Theme Default", InAppProduct.Category.THEME, 0));
+		_productsData.Add(PID_THEME2, new InAppProduct(PID_THEME2, "Theme Sona", InAppProduct.Category.THEME, 0));
 
 
 		//Free
-		_producstData.Add(PID_COINS11, new InAppProduct(PID_COINS11, "Facebook", InAppProduct.Category.COIN, 200));
-        _producstData.Add(PID_COINS12, new InAppProduct(PID_COINS12, "Twitter", InAppProduct.Category.COIN, 200));
-        _producstData.Add(PID_COINS13, new InAppProduct(PID_COINS13, "YouTube", InAppProduct.Category.COIN, 200));
-        _producstData.Add(PID_COINS21, new InAppProduct(PID_COINS21, "Invite Friends", InAppProduct.Category.COIN, 200));
+		_productsData.Add(PID_COINS11, new InAppProduct(PID_COINS11, "Facebook", InAppProduct.Category.COIN, 200));
+        _productsData.Add(PID_COINS12, new InAppProduct(PID_COINS12, "Twitter", InAppProduct.Category.COIN, 200));
+        _productsData.Add(PID_COINS13, new InAppProduct(PID_COINS13, "YouTube", InAppProduct.Category.COIN, 200));
+        _productsData.Add(PID_COINS21, new InAppProduct(PID_COINS21, "Invite Friends", InAppProduct.Category.COIN, 200));
 
-        _producstData.Add(PID_POTIONS21, new InAppProduct(PID_POTIONS21, "Watch Video", InAppProduct.Category.POTION, 2));
+        _productsData.Add(PID_POTIONS21, new InAppProduct(PID_POTIONS21, "Watch Video", InAppProduct.Category.POTION, 2));
 
 
 		//Paid
-		_producstData.Add(PID_COINS5, new InAppProduct(PID_COINS5, ProductType.Consumable, InAppProduct.Category.COIN, 750000));
-        _producstData.Add(PID_COINS4, new InAppProduct(PID_COINS4, ProductType.Consumable, InAppProduct.Category.COIN, 300000));
-        _producstData.Add(PID_COINS3, new InAppProduct(PID_COINS3, ProductType.Consumable, InAppProduct.Category.COIN, 90000));
-        _producstData.Add(PID_COINS2, new InAppProduct(PID_COINS2, ProductType.Consumable, InAppProduct.Category.COIN, 15000));
-        _producstData.Add(PID_COINS1, new InAppProduct(PID_COINS1, ProductType.Consumable, InAppProduct.Category.COIN, 1500));
+		_productsData.Add(PID_COINS5, new InAppProduct(PID_COINS5, ProductType.Consumable, InAppProduct.Category.COIN, 750000));
+        _productsData.Add(PID_COINS4, new InAppProduct(PID_COINS4, ProductType.Consumable, InAppProduct.Category.COIN, 300000));
+        _productsData.Add(PID_COINS3, new InAppProduct(PID_COINS3, ProductType.Consumable, InAppProduct.Category.COIN, 90000));
+        _productsData.Add(PID_COINS2, new InAppProduct(PID_COINS2, ProductType.Consumable, InAppProduct.Category.COIN, 15000));
+        _productsData.Add(PID_COINS1, new InAppProduct(PID_COINS1, ProductType.Consumable, InAppProduct.Category.COIN, 1500));
 
 
-		_producstData.Add(PID_POTIONS5, new InAppProduct(PID_POTIONS5, ProductType.Consumable, InAppProduct.Category.POTION, 1800));
-        _producstData.Add(PID_POTIONS4, new InAppProduct(PID_POTIONS4, ProductType.Consumable, InAppProduct.Category.POTION, 750));
-        _producstData.Add(PID_POTIONS3, new InAppProduct(PID_POTIONS3, ProductType.Consumable, InAppProduct.Category.POTION, 240));
-        _producstData.Add(PID_POTIONS2, new InAppProduct(PID_POTIONS2, ProductType.Consumable, InAppProduct.Category.POTION, 90));
-        _producstData.Add(PID_POTIONS1, new InAppProduct(PID_POTIONS1, ProductType.Consumable, InAppProduct.Category.POTION, 30));
+		_productsData.Add(PID_POTIONS5, new InAppProduct(PID_POTIONS5, ProductType.Consumable, InAppProduct.Category.POTION, 1800));
+        _productsData.Add(PID_POTIONS4, new InAppProduct(PID_POTIONS4, ProductType.Consumable, InAppProduct.Category.POTION, 750));
+        _productsData.Add(PID_POTIONS3, new InAppProduct(PID_POTIONS3, ProductType.Consumable, InAppProduct.Category.POTION, 240));
+        _productsData.Add(PID_POTIONS2, new InAppProduct(PID_POTIONS2, ProductType.Consumable, InAppProduct.Category.POTION, 90));
+        _productsData.Add(PID_POTIONS1, new InAppProduct(PID_POTIONS1, ProductType.Consumable, InAppProduct.Category.POTION, 30));
 
 
 
-        _producstData.Add(PID_COINS_DOUBLE, new InAppProduct(PID_COINS_DOUBLE, ProductType.NonConsumable, InAppProduct.Category.COIN, 0));
+        _productsData.Add(PID_COINS_DOUBLE, new InAppProduct(PID_COINS_DOUBLE, ProductType.NonConsumable, InAppProduct.Category.COIN, 0));
     }
     public static InAppProduct ItemObj(string itemID){
         InAppProduct item;
-        producstData.TryGetValue(itemID, out item);
+        productsData.TryGetValue(itemID, out item);
         return item;
     }
 
-	public static int nextLevelItemCost( string itemType ){
-        long curLevel = IxvenexData.curLevel(itemType);
+	public static int nextLevelItemCost( string itemID ){
+        long curLevel = IxvenexData.curLevel(itemID);
 		if( curLevel == 0 ){
 			return 250;
 		}

@@ -167,35 +167,35 @@ public class IxvenexStore : MonoBehaviour {
 		InAppProduct aProduct;
 		int cashCoins = 0;
 		
-		if (InAppCons.producstData.TryGetValue(InAppCons.PID_COINS_DOUBLE, out aProduct)) {
+		if (InAppCons.productsData.TryGetValue(InAppCons.PID_COINS_DOUBLE, out aProduct)) {
 			if(aProduct.storeData != null){
 				cashCoins++;
 				coinDoubleCell = LoadCoinPotionsCell(coinsSocial, aProduct);
 			}
 		}
 		
-		if (InAppCons.producstData.TryGetValue(InAppCons.PID_COINS5, out aProduct)) {
+		if (InAppCons.productsData.TryGetValue(InAppCons.PID_COINS5, out aProduct)) {
 			if(aProduct.storeData != null){
 				cashCoins++;
 				LoadCoinPotionsCell(coins5, aProduct);
 			}
 		}
 		
-		if (InAppCons.producstData.TryGetValue(InAppCons.PID_COINS4, out aProduct)) {
+		if (InAppCons.productsData.TryGetValue(InAppCons.PID_COINS4, out aProduct)) {
 			if(aProduct.storeData != null){
 				cashCoins++;
 				LoadCoinPotionsCell(coins4, aProduct);
 			}
 		}
 		
-		if (InAppCons.producstData.TryGetValue(InAppCons.PID_COINS3, out aProduct)) {
+		if (InAppCons.productsData.TryGetValue(InAppCons.PID_COINS3, out aProduct)) {
 			if(aProduct.storeData != null){
 				cashCoins++;
 				LoadCoinPotionsCell(coins3, aProduct);
 			}
 		}
 		
-		if (InAppCons.producstData.TryGetValue(InAppCons.PID_COINS2, out aProduct)) {
+		if (InAppCons.productsData.TryGetValue(InAppCons.PID_COINS2, out aProduct)) {
 			if(aProduct.storeData != null){
 				cashCoins++;
 				LoadCoinPotionsCell(coins2, aProduct);
@@ -204,19 +204,19 @@ public class IxvenexStore : MonoBehaviour {
 		
 		if (cashCoins > 2) {
 			
-			if (InAppCons.producstData.TryGetValue(InAppCons.PID_COINS1, out aProduct)) {
+			if (InAppCons.productsData.TryGetValue(InAppCons.PID_COINS1, out aProduct)) {
 				if(aProduct.storeData != null){
 					LoadCoinPotionsCell(coins1, aProduct);
 				}
 			}
 			
-			if (InAppCons.producstData.TryGetValue(InAppCons.PID_COINS11, out aProduct))
+			if (InAppCons.productsData.TryGetValue(InAppCons.PID_COINS11, out aProduct))
 				LoadCoinPotionsCell(coinsSocial, aProduct);
 			
-			if (InAppCons.producstData.TryGetValue(InAppCons.PID_COINS12, out aProduct))
+			if (InAppCons.productsData.TryGetValue(InAppCons.PID_COINS12, out aProduct))
 				LoadCoinPotionsCell(coinsSocial, aProduct);
 			
-			if (InAppCons.producstData.TryGetValue(InAppCons.PID_COINS13, out aProduct))
+			if (InAppCons.productsData.TryGetValue(InAppCons.PID_COINS13, out aProduct))
 				LoadCoinPotionsCell(coinsSocial, aProduct);
 			
 		}
@@ -229,35 +229,35 @@ public class IxvenexStore : MonoBehaviour {
 		
 		InAppProduct aProduct;
 		
-		if (InAppCons.producstData.TryGetValue(InAppCons.PID_POTIONS5, out aProduct)) {
+		if (InAppCons.productsData.TryGetValue(InAppCons.PID_POTIONS5, out aProduct)) {
 			if(aProduct.storeData != null){
 				cashPotions++;
 				LoadCoinPotionsCell(potions4, aProduct);
 			}
 		}
 		
-		if (InAppCons.producstData.TryGetValue(InAppCons.PID_POTIONS4, out aProduct)) {
+		if (InAppCons.productsData.TryGetValue(InAppCons.PID_POTIONS4, out aProduct)) {
 			if(aProduct.storeData != null){
 				cashPotions++;
 				LoadCoinPotionsCell(potions4, aProduct);
 			}
 		}
 		
-		if (InAppCons.producstData.TryGetValue(InAppCons.PID_POTIONS3, out aProduct)) {
+		if (InAppCons.productsData.TryGetValue(InAppCons.PID_POTIONS3, out aProduct)) {
 			if(aProduct.storeData != null){
 				cashPotions++;
 				LoadCoinPotionsCell(potions3, aProduct);
 			}
 		}
 		
-		if (InAppCons.producstData.TryGetValue(InAppCons.PID_POTIONS2, out aProduct)) {
+		if (InAppCons.productsData.TryGetValue(InAppCons.PID_POTIONS2, out aProduct)) {
 			if(aProduct.storeData != null){
 				cashPotions++;
 				LoadCoinPotionsCell(potions2, aProduct);
 			}
 		}
 		
-		if (InAppCons.producstData.TryGetValue(InAppCons.PID_POTIONS1, out aProduct)) {
+		if (InAppCons.productsData.TryGetValue(InAppCons.PID_POTIONS1, out aProduct)) {
 			if(aProduct.storeData != null){
 				cashPotions++;
 				LoadCoinPotionsCell(potions1, aProduct);
@@ -265,7 +265,7 @@ public class IxvenexStore : MonoBehaviour {
 		}
 		
 		if (cashPotions > 2) {
-			if (InAppCons.producstData.TryGetValue(InAppCons.PID_POTIONS21, out aProduct))
+			if (InAppCons.productsData.TryGetValue(InAppCons.PID_POTIONS21, out aProduct))
 				LoadCoinPotionsCell(potions1, aProduct);
 		}
 	}
