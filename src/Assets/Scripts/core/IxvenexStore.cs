@@ -128,19 +128,19 @@ public class IxvenexStore : MonoBehaviour {
 	private void LoadUpgradeCells(){
 		Debug.Log ("LoadUpgradeCells");
 
-        boostCells.Add(CreateBostCell(spriteHeart, LCInApp.productObj(InAppCons.PID_HEART)));
-		boostCells.Add(CreateBostCell(spriteWand, LCInApp.productObj(InAppCons.PID_WAND)));
-		boostCells.Add(CreateBostCell(spriteMirror, LCInApp.productObj(InAppCons.PID_MIRROR)));
+        boostCells.Add(CreateBoostCell(spriteHeart, LCInApp.productObj(InAppCons.PID_HEART)));
+		boostCells.Add(CreateBoostCell(spriteWand, LCInApp.productObj(InAppCons.PID_WAND)));
+		boostCells.Add(CreateBoostCell(spriteMirror, LCInApp.productObj(InAppCons.PID_MIRROR)));
 		
 	}
 	
-	private StoreUpgradeCell CreateBostCell(Sprite icon, InAppProduct itemIdentifier){
+	private StoreUpgradeCell CreateBoostCell(Sprite icon, InAppProduct product){
 		GameObject cellObj = Instantiate (prefUpgrade, cellPosition, transform.rotation) as GameObject;
 		cellObj.transform.SetParent (conUpgrade.transform, false);
 		
 		StoreUpgradeCell cellScript = cellObj.GetComponent<StoreUpgradeCell>();
 		cellScript.iconMain.sprite = icon;
-        cellScript.productModel = itemIdentifier;
+        cellScript.productModel = product;
 		
 		return( cellScript );
 	}
@@ -151,13 +151,13 @@ public class IxvenexStore : MonoBehaviour {
 		LoadThemeCell(theme2, LCInApp.productObj(InAppCons.PID_THEME2));
 	}
 	
-	private StoreThemeCell LoadThemeCell(Sprite mainIcon, InAppProduct itemIdf){
+	private StoreThemeCell LoadThemeCell(Sprite mainIcon, InAppProduct product){
 		GameObject cellObj = Instantiate (prefTheme, cellPosition, transform.rotation) as GameObject;
 		cellObj.transform.SetParent (conTheme.transform, false);
 		
 		StoreThemeCell cellScript = cellObj.GetComponent<StoreThemeCell>();
 		cellScript.iconMain.sprite = mainIcon;
-		cellScript.productModel = itemIdf;
+		cellScript.productModel = product;
 		
 		return( cellScript );
 	}
