@@ -21,7 +21,7 @@ public class Landing : MonoBehaviour
 
         LCAnalytics.Event(LCAnalytics.catPageView, evCat, "Start");
 
-        UpdateCoinsAndPotinsDisplay();
+        UpdateCoinsAndPotionsDisplay();
 
         if (!loginPromptedOnce)
         {
@@ -41,10 +41,10 @@ public class Landing : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        UpdateCoinsAndPotinsDisplay();
+        UpdateCoinsAndPotionsDisplay();
     }
 
-    public void UpdateCoinsAndPotinsDisplay()
+    public void UpdateCoinsAndPotionsDisplay()
     {
         coinsText.text = IxvenexData.totalCoins().ToString();
         potionsText.text = IxvenexData.totalPotions().ToString();
@@ -79,7 +79,7 @@ public class Landing : MonoBehaviour
     {
         PhAudioEffects.Play(PhAudioEffects.EffectID.BTN_1);
         LCAnalytics.Event(evCat, LCAnalytics.acClick, "Store");
-        UpdateCoinsAndPotinsDisplay();
+        UpdateCoinsAndPotionsDisplay();
         IxvenexStore.Show(LoadSceneMode.Additive);
     }
 
@@ -88,7 +88,7 @@ public class Landing : MonoBehaviour
     {
         PhAudioEffects.Play(PhAudioEffects.EffectID.BTN_1);
         LCAnalytics.Event(evCat, LCAnalytics.acClick, "Settings");
-        UpdateCoinsAndPotinsDisplay();
+        UpdateCoinsAndPotionsDisplay();
         IxvenexSettings.Show(this);
     }
 
@@ -101,7 +101,7 @@ public class Landing : MonoBehaviour
     public void actFreePotions()
     {
         PhAudioEffects.Play(PhAudioEffects.EffectID.BTN_1);
-        UpdateCoinsAndPotinsDisplay();
+        UpdateCoinsAndPotionsDisplay();
         LCAds.ShowUnityRewardedAd(this);
     }
 
@@ -131,7 +131,7 @@ public class Landing : MonoBehaviour
     public void UnityAdCompleted()
     {
         Debug.Log("UnityAdCompleted: Landing");
-        UpdateCoinsAndPotinsDisplay();
+        UpdateCoinsAndPotionsDisplay();
     }
 
     private IEnumerator LoadUnityAd(bool shouldShowToo)
@@ -188,7 +188,7 @@ public class Landing : MonoBehaviour
                                 {
                                     LCAnalytics.Event(eventCategory, eventAction, "Rewarded", logParams);
                                     IxvenexData.rewardPotions(2);
-                                    this.UpdateCoinsAndPotinsDisplay();
+                                    this.UpdateCoinsAndPotionsDisplay();
                                 }
                             };
 
