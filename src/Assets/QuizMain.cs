@@ -199,7 +199,7 @@ public class QuizMain : MonoBehaviour {
     public ResurrectPanel resPanel;
     public bl_LoadingEffect apiLoader;
 	public bl_LoadingEffect musicLoader;
-	double audioPnedingHackTrack = 0;
+	double audioPendingHackTrack = 0;
 
 	float flashSpeed = 0.1f;
 	float maxEffectDur = 1f;
@@ -403,7 +403,7 @@ public class QuizMain : MonoBehaviour {
 			break;
 		case ScreenState.AUDIO_PLAYING:
 			if (onEnterState) {
-				audioPnedingHackTrack = 1000f;
+				audioPendingHackTrack = 1000f;
 				ChangeOptionsVisibility (true);
 			}
 			bool isTimedOut = false;
@@ -420,9 +420,9 @@ public class QuizMain : MonoBehaviour {
 					double curPendingDur = PhNativeAudioBridge.PendingDuration();
 					if (curPendingDur < 0.2) {
 						isTimedOut = true;
-					} else if (curPendingDur <= audioPnedingHackTrack){
-						audioPnedingHackTrack = curPendingDur;
-					} else if (curPendingDur - 2 > audioPnedingHackTrack) {
+					} else if (curPendingDur <= audioPendingHackTrack){
+						audioPendingHackTrack = curPendingDur;
+					} else if (curPendingDur - 2 > audioPendingHackTrack) {
 						isTimedOut = true;
 					}
 					if (isTimedOut) {
@@ -445,9 +445,9 @@ public class QuizMain : MonoBehaviour {
 					return;
 				} else {
 					double curPendingDur = this.audioPlayer.clip.length - this.audioPlayer.time;
-					if (curPendingDur <= audioPnedingHackTrack){
-						audioPnedingHackTrack = curPendingDur;
-					} else if (curPendingDur - 2 > audioPnedingHackTrack) {
+					if (curPendingDur <= audioPendingHackTrack){
+						audioPendingHackTrack = curPendingDur;
+					} else if (curPendingDur - 2 > audioPendingHackTrack) {
 						isTimedOut = true;
 					}
 					if (isTimedOut) {
@@ -529,16 +529,16 @@ public class QuizMain : MonoBehaviour {
 	void ShowTextEffectLevelUp()
     {
         CleanGeneratePoint();
-        GameObject emo1 = (GameObject)Instantiate(LevelUpTextEffectPrefab);
-        emo1.transform.parent = GenerateTextEffectPoint.transform;
-        emo1.transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
+        GameObject textEffect = (GameObject)Instantiate(LevelUpTextEffectPrefab);
+        textEffect.transform.parent = GenerateTextEffectPoint.transform;
+        textEffect.transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
     }
     void ShowTextEffectGameStart()
     {
         CleanGeneratePoint();
-        GameObject emo1 = (GameObject)Instantiate(GameStartTextEffectPrefab);
-        emo1.transform.parent = GenerateTextEffectPoint.transform;
-        emo1.transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
+        GameObject textEffect = (GameObject)Instantiate(GameStartTextEffectPrefab);
+        textEffect.transform.parent = GenerateTextEffectPoint.transform;
+        textEffect.transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
     }
 
 	Transform getButtonIndex(int index){
