@@ -111,7 +111,7 @@ public class GameBuilder : MonoBehaviour {
         apiRetries = 0;
         EraModel.Root erasData = new EraModel.Root ();
         erasData.eras = LanguageModel.selData.eras;
-        ProcessEras2 (erasData);
+        ProcessEras (erasData);
         break;
       case GBRestState.TOPIC_API:
         LCAnalytics.Event (evCat, "Topic", "Start");
@@ -344,7 +344,7 @@ public class GameBuilder : MonoBehaviour {
     }
   }
 
-  void ProcessEras2(EraModel.Root newEraData) {
+  void ProcessEras(EraModel.Root newEraData) {
     listDataEras = newEraData;
     
     foreach (Transform child in this.scrollEra.transform)
@@ -380,7 +380,7 @@ public class GameBuilder : MonoBehaviour {
     }
 
     // 2.
-    ProcessEras2 (listDataEras);
+    ProcessEras (listDataEras);
 
     // 3.
     return true;
