@@ -268,9 +268,9 @@ public static class DeviceDataModel
 
     public static void ReloadCurDevicesDataFromStorage()
     {
-        var retreived = PlayerPrefs.GetString(_storagelocalkey);
-        Debug.Log("ReloadCurDevicesDataFromStorage() : "+ retreived);
-        curDeviceData = DecryptDeviceData(retreived);
+        var retrieved = PlayerPrefs.GetString(_storagelocalkey);
+        Debug.Log("ReloadCurDevicesDataFromStorage() : "+ retrieved);
+        curDeviceData = DecryptDeviceData(retrieved);
     }
 
     public static void SaveAndUploadCurDevData()
@@ -312,9 +312,9 @@ public static class DeviceDataModel
             try {
                 var decompressedData = compressedData;
                 Debug.Log("DecryptDeviceData(): (1) Decompress Success");
-                var decrytedData = crypto.DecryptString(decompressedData);
+                var decryptedData = crypto.DecryptString(decompressedData);
                 Debug.Log("DecryptDeviceData(): (2)Decrypt Success");
-                root = JsonUtility.FromJson<DeviceStorage>(decrytedData);
+                root = JsonUtility.FromJson<DeviceStorage>(decryptedData);
                 Debug.Log("DecryptDeviceData(): (3)Model Build Success");
             }catch (Exception e){
                 Debug.Log("DecryptDeviceData(): Exception thrown : " + e);
@@ -337,8 +337,8 @@ public static class DeviceDataModel
 
     public static void ReloadAllDevicesDataFromStorage()
     {
-        var retreived = PlayerPrefs.GetString(_KeyAllDevicesData);
-        _AllDevicesData = DecryptAllDeviceData(retreived);
+        var retrieved = PlayerPrefs.GetString(_KeyAllDevicesData);
+        _AllDevicesData = DecryptAllDeviceData(retrieved);
         Debug.Log("ReloadAllDevicesDataFromStorage(): " + _AllDevicesData.devices.Count);
     }
 
@@ -354,9 +354,9 @@ public static class DeviceDataModel
             try {
                 var decompressedData = compressedData;
                 Debug.Log("DecryptAllDeviceData(): (1) Decompress Success");
-                var decrytedData = crypto.DecryptString(decompressedData);
+                var decryptedData = crypto.DecryptString(decompressedData);
                 Debug.Log("DecryptAllDeviceData(): (2)Decrypt Success");
-                root = JsonUtility.FromJson<RemoteDevicesStorage>(decrytedData);
+                root = JsonUtility.FromJson<RemoteDevicesStorage>(decryptedData);
                 Debug.Log("DecryptAllDeviceData(): (3)Model Build Success");
             }catch (Exception e){
                 Debug.Log("DecryptAllDeviceData(): Exception thrown : " + e);

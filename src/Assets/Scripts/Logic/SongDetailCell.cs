@@ -80,8 +80,8 @@ public class SongDetailCell : MonoBehaviour{
 	}
 
 	private string affiliateStr(){
-		string platformn = Application.platform.ToString();
-		string strRes = "&at=" + itunesAffiliateID + "&ct=" + platformn;
+		string platform = Application.platform.ToString();
+		string strRes = "&at=" + itunesAffiliateID + "&ct=" + platform;
 		return strRes;
 	}
 }

@@ -83,13 +83,13 @@ public static class LCFirebase
 		
 		Credential credential=FacebookAuthProvider.GetCredential(accessToken);
 		
-		Task<FirebaseUser> siginInTask= auth.SignInWithCredentialAsync(credential);
+		Task<FirebaseUser> signInTask= auth.SignInWithCredentialAsync(credential);
 		
 		if(signInTaskAction==null)
 		{
-			signInTaskAction=(Task<FirebaseUser> siginintask)=>{						
+			signInTaskAction=(Task<FirebaseUser> task)=>{						
 				Debug.Log("SignInWithCredentialAsync");				
-				if (siginintask.IsCompleted && !siginintask.IsCanceled && !siginintask.IsFaulted) 
+				if (task.IsCompleted && !task.IsCanceled && !task.IsFaulted) 
 				{
 					Debug.Log("SignInWithCredentialAsync: Logged In");
 					isLoggedInSessionEstablished=true;
@@ -101,7 +101,7 @@ public static class LCFirebase
 			};
 		}
 		
-		siginInTask.ContinueWith (signInTaskAction);
+		signInTask.ContinueWith (signInTaskAction);
 	}
 	
 	static public void DBFetchRemoteDevicesData()
