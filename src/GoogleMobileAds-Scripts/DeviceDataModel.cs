@@ -300,19 +300,18 @@ public static class DeviceDataModel
         var reset = DeviceDataModel.curDeviceData;
     }
 
-    public static DeviceStorage DecryptDeviceData(string compressedData)
+    public static DeviceStorage DecryptDeviceData(string encryptedData)
     {
         DeviceStorage root = null;
         var crypto = new IxvenexEncryptoAES();
-        if (compressedData == null || compressedData == string.Empty){
+        if (encryptedData == null || encryptedData == string.Empty){
             Debug.Log("DecryptDeviceData() : Create New");
             root = new DeviceStorage();
         }
         else{
             try {
-                var decompressedData = compressedData;
                 Debug.Log("DecryptDeviceData(): (1) Decompress Success");
-                var decryptedData = crypto.DecryptString(decompressedData);
+                var decryptedData = crypto.DecryptString(encryptedData);
                 Debug.Log("DecryptDeviceData(): (2)Decrypt Success");
                 root = JsonUtility.FromJson<DeviceStorage>(decryptedData);
                 Debug.Log("DecryptDeviceData(): (3)Model Build Success");
@@ -342,19 +341,18 @@ public static class DeviceDataModel
         Debug.Log("ReloadAllDevicesDataFromStorage(): " + _AllDevicesData.devices.Count);
     }
 
-    public static RemoteDevicesStorage DecryptAllDeviceData(string compressedData)
+    public static RemoteDevicesStorage DecryptAllDeviceData(string encryptedData)
     {
         RemoteDevicesStorage root = null;
         var crypto = new IxvenexEncryptoAES();
-        if (compressedData == null || compressedData == string.Empty){
+        if (encryptedData == null || encryptedData == string.Empty){
             Debug.Log("DecryptAllDeviceData() : Create New");
             root = new RemoteDevicesStorage();
         }
         else{
             try {
-                var decompressedData = compressedData;
                 Debug.Log("DecryptAllDeviceData(): (1) Decompress Success");
-                var decryptedData = crypto.DecryptString(decompressedData);
+                var decryptedData = crypto.DecryptString(encryptedData);
                 Debug.Log("DecryptAllDeviceData(): (2)Decrypt Success");
                 root = JsonUtility.FromJson<RemoteDevicesStorage>(decryptedData);
                 Debug.Log("DecryptAllDeviceData(): (3)Model Build Success");
