@@ -475,9 +475,8 @@ public static class DeviceDataModel
         var appJSON = JsonUtility.ToJson(newlist);
         IxvenexEncryptoAES crypto = new IxvenexEncryptoAES();
         string encodedStr = crypto.EncryptToString(appJSON);
-        var appJSON2 = encodedStr;
         Debug.Log(evAction+" : Store in Keychain()");
-        PlayerPrefs.SetString(_KeyAllDevicesData, appJSON2);
+        PlayerPrefs.SetString(_KeyAllDevicesData, encodedStr);
         PlayerPrefs.Save();
 
         // Refresh cache

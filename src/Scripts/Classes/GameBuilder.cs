@@ -542,11 +542,9 @@ public class GameBuilder : MonoBehaviour {
     Texture2D texture = new Texture2D(2, 2);
     if (imageURLWWW.error == null && texture.LoadImage(imageURLWWW.bytes)) {
       LCAnalytics.ApiEvent(evCat, "Icon Success");
-      Sprite tmpSprite = new Sprite();
-      tmpSprite = Sprite.Create(texture, 
-                                new Rect(0, 0, texture.width,texture.height),
-                                Vector2.zero);
-      imageComponent.sprite = tmpSprite;
+      imageComponent.sprite = Sprite.Create(texture, 
+                                            new Rect(0, 0, texture.width,texture.height),
+                                            Vector2.zero);
     } else {
       Destroy(texture);
       LCAnalytics.ApiEvent(evCat, "Icon Error2");

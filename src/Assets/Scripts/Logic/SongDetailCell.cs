@@ -46,9 +46,7 @@ public class SongDetailCell : MonoBehaviour{
             Texture2D texture = new Texture2D(2, 2);
             if (imageURLWWW.error == null && texture.LoadImage(imageURLWWW.bytes))
             {
-                Sprite tempSprite = new Sprite();
-                tempSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector3.zero);
-                imageComponent.sprite = tempSprite;
+                imageComponent.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector3.zero);
             }
             else
             {
@@ -75,13 +73,11 @@ public class SongDetailCell : MonoBehaviour{
 	}
 
 	private string appleStoreBaseUrl(){
-		string strBaseUrl = "https://itunes.apple.com/us/album/id" + curQnObj.ituneCollectionId + "?i=" + curQnObj.ituneSongId;
-		return strBaseUrl;
+		return "https://itunes.apple.com/us/album/id" + curQnObj.ituneCollectionId + "?i=" + curQnObj.ituneSongId;
 	}
 
 	private string affiliateStr(){
 		string platform = Application.platform.ToString();
-		string strRes = "&at=" + itunesAffiliateID + "&ct=" + platform;
-		return strRes;
+		return "&at=" + itunesAffiliateID + "&ct=" + platform;
 	}
 }

@@ -65,8 +65,7 @@ public static class CrudUtil
         byte[] stringToSignBytes = Encoding.ASCII.GetBytes(stringToSign);
         byte[] hash = hmac.ComputeHash(stringToSignBytes);
         hmac.Dispose();
-        String testString = Convert.ToBase64String(hash);
-        return testString;
+        return Convert.ToBase64String(hash);
     }
 
 }
