@@ -529,14 +529,14 @@ public class QuizMain : MonoBehaviour {
 	void ShowTextEffectLevelUp()
     {
         CleanGeneratePoint();
-        GameObject textEffect = (GameObject)Instantiate(LevelUpTextEffectPrefab);
+        GameObject textEffect = Instantiate(LevelUpTextEffectPrefab);
         textEffect.transform.parent = GenerateTextEffectPoint.transform;
         textEffect.transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
     }
     void ShowTextEffectGameStart()
     {
         CleanGeneratePoint();
-        GameObject textEffect = (GameObject)Instantiate(GameStartTextEffectPrefab);
+        GameObject textEffect = Instantiate(GameStartTextEffectPrefab);
         textEffect.transform.parent = GenerateTextEffectPoint.transform;
         textEffect.transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
     }
@@ -788,7 +788,7 @@ public class QuizMain : MonoBehaviour {
 			QnsModel.cachedData.Add (myListData);
 			UnityEngine.Debug.Log ("ProcessDownloadedSongsForMilestone: Success");
 			for (int index = 0; index < myListData.questions.Count; index ++) {
-				GameObject fillUnit = Instantiate (prefabProgresFillerBlue, progressFilterContainer.transform) as GameObject;
+				GameObject fillUnit = Instantiate (prefabProgresFillerBlue, progressFilterContainer.transform);
 				progressFillerUnits.Add (fillUnit);
 			}
 			return true;
@@ -800,7 +800,7 @@ public class QuizMain : MonoBehaviour {
 
 	IEnumerator FlashButton(Transform flashCard, Color firstColour) {
 		UnityEngine.Debug.Log ("FlashButton");
-		Image imgBtn = (Image)flashCard.GetChild (0).GetComponent<Image> ();
+		Image imgBtn = flashCard.GetChild (0).GetComponent<Image> ();
 		float curDuration = 0;
 		bool flashState = true;
 		Color disabledColour = new Color (firstColour.r, firstColour.g, firstColour.b, 0);

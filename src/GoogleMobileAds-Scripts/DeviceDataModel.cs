@@ -214,9 +214,9 @@ public static class DeviceDataModel
             for (int i = 0; i <= byteArr.GetUpperBound(0); i++)
             {
                 val = byteArr[i];
-                if (val < (byte)10)
+                if (val < 10)
                     tempStr += "00" + val.ToString();
-                else if (val < (byte)100)
+                else if (val < 100)
                     tempStr += "0" + val.ToString();
                 else
                     tempStr += val.ToString();
@@ -450,7 +450,7 @@ public static class DeviceDataModel
         }
         List<string> allDevices = new List<string>();
         string currentDeviceEncodedStr = null;
-        Debug.Log(evAction+" : Devices found: "+ (int)jsonObj.keys.Count );
+        Debug.Log(evAction+" : Devices found: "+ jsonObj.keys.Count );
         foreach(var key in jsonObj.keys)
         {
             var encoded = jsonObj[key].str;

@@ -261,7 +261,7 @@ public class GameBuilder : MonoBehaviour {
     foreach (LanguageModel.Branch item in listDataLangs.languages)
     if (item.enableFlag && item.eras.Count > 0) {
       LanguageModel.Branch curObj = item;
-      GameObject newItem = Instantiate(prefabLang) as GameObject;
+      GameObject newItem = Instantiate(prefabLang);
       RectTransform added_view = newItem.transform as RectTransform;
       Button btn = added_view.gameObject.GetComponent<Button>();
       btn.onClick.AddListener(() => { langSelected(curObj); });
@@ -356,7 +356,7 @@ public class GameBuilder : MonoBehaviour {
     listCellsEras = new List<GBEraCell> ();
     foreach (EraModel.Branch item in listDataEras.eras) {
       EraModel.Branch curObj = item;
-      GameObject newItem = Instantiate(prefabEra) as GameObject;
+      GameObject newItem = Instantiate(prefabEra);
       RectTransform added_view = newItem.transform as RectTransform;
       Button btn = added_view.gameObject.GetComponent<Button>();
       btn.onClick.AddListener(() => { eraSelected(curObj); });
@@ -478,7 +478,7 @@ public class GameBuilder : MonoBehaviour {
     // 2.
     foreach (TopicModel.Branch item in listDataTopics.topics) {
       TopicModel.Branch rowObj = item;
-      GameObject newItem = Instantiate(prefabTopic) as GameObject;
+      GameObject newItem = Instantiate(prefabTopic);
       RectTransform added_view = newItem.transform as RectTransform;
       Button btn = added_view.gameObject.GetComponent<Button>();
       btn.onClick.AddListener(() => { topicSelected(rowObj); });

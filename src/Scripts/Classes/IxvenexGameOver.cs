@@ -25,13 +25,13 @@ public class IxvenexGameOver : MonoBehaviour {
   void loadCells() {
     int level_idx = 1;
     foreach (QnsModel.Root questions in QnsModel.cachedData) {
-      GameObject newItem = Instantiate(milestoneHeaderPrefab) as GameObject;
+      GameObject newItem = Instantiate(milestoneHeaderPrefab);
       MilestoneHeader view = newItem.GetComponent<MilestoneHeader>();
       view.title.text = "Level " + level_idx;
       newItem.transform.SetParent(this.scrollContent.transform, false);
       foreach(QnsModel.Branch qnrow in questions.questions) {
         if (qnrow.selectedOption >= 0) {
-          GameObject newItem2 = Instantiate(songDetailCellPrefab) as GameObject;
+          GameObject newItem2 = Instantiate(songDetailCellPrefab);
           SongDetailCell view2 = newItem2.GetComponent<SongDetailCell>();
           view2.LoadQnObj(qnrow);
           newItem2.transform.SetParent(this.scrollContent.transform, false);

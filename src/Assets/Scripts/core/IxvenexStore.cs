@@ -135,7 +135,7 @@ public class IxvenexStore : MonoBehaviour {
 	}
 	
 	private StoreUpgradeCell CreateBoostCell(Sprite icon, InAppProduct product){
-		GameObject cellObj = Instantiate (prefUpgrade, cellPosition, transform.rotation) as GameObject;
+		GameObject cellObj = Instantiate (prefUpgrade, cellPosition, transform.rotation);
 		cellObj.transform.SetParent (conUpgrade.transform, false);
 		
 		StoreUpgradeCell cellScript = cellObj.GetComponent<StoreUpgradeCell>();
@@ -152,7 +152,7 @@ public class IxvenexStore : MonoBehaviour {
 	}
 	
 	private StoreThemeCell LoadThemeCell(Sprite mainIcon, InAppProduct product){
-		GameObject cellObj = Instantiate (prefTheme, cellPosition, transform.rotation) as GameObject;
+		GameObject cellObj = Instantiate (prefTheme, cellPosition, transform.rotation);
 		cellObj.transform.SetParent (conTheme.transform, false);
 		
 		StoreThemeCell cellScript = cellObj.GetComponent<StoreThemeCell>();
@@ -271,7 +271,7 @@ public class IxvenexStore : MonoBehaviour {
 	}
 
 	private StoreCoinsCell LoadCoinPotionsCell(Sprite mainIcon, InAppProduct product){
-		GameObject cellObj = Instantiate (prefCoins, cellPosition, transform.rotation) as GameObject;
+		GameObject cellObj = Instantiate (prefCoins, cellPosition, transform.rotation);
 		if(product.productCat == InAppProduct.Category.COIN)
 			cellObj.transform.SetParent (conCoins.transform, false);
 		else
