@@ -255,11 +255,11 @@ public class QuizMain : MonoBehaviour {
 			UpdateDropCache ();
 
 			gameOverDueToError = false;
-			heartLeft = InAppCons.SpecialUpgradeRewardCount (IxvenexData.curLevel("ixvenex.heart"));
+			heartLeft = InAppCons.SpecialUpgradeRewardCount (IxvenexData.curLevel (InAppCons.PID_HEART));
 			heartCount.text = heartLeft.ToString();
-			mirrorLeft = InAppCons.SpecialUpgradeRewardCount (IxvenexData.curLevel ("ixvenex.mirror"));
+			mirrorLeft = InAppCons.SpecialUpgradeRewardCount (IxvenexData.curLevel (InAppCons.PID_MIRROR));
 			mirrorCount.text = mirrorLeft.ToString();
-			wandLeft = InAppCons.SpecialUpgradeRewardCount (IxvenexData.curLevel ("ixvenex.wand"));
+			wandLeft = InAppCons.SpecialUpgradeRewardCount (IxvenexData.curLevel (InAppCons.PID_WAND));
 			wandCount.text = wandLeft.ToString();
 
 			failRetries = 0;
@@ -479,7 +479,7 @@ public class QuizMain : MonoBehaviour {
 			}
 			break;
 		case ScreenState.GAME_OVER:
-			if (IxvenexData.curLevel ("ixvenex.coins.2x") > 0) {
+			if (IxvenexData.curLevel (InAppCons.PID_COINS_DOUBLE) > 0) {
 				curGameCoinsEarned *= 2;
 			}
 			IxvenexData.earnedCoins (curGameCoinsEarned);
@@ -955,9 +955,9 @@ public class QuizMain : MonoBehaviour {
 	int drop8 = 81;
 
 	void UpdateDropCache() {
-		long heartLvl = IxvenexData.curLevel ("ixvenex.heart");
-		long wandLvl = IxvenexData.curLevel ("ixvenex.wand");
-		long mirrLvl = IxvenexData.curLevel ("ixvenex.mirror");
+		long heartLvl = IxvenexData.curLevel (InAppCons.PID_HEART);
+		long wandLvl = IxvenexData.curLevel (InAppCons.PID_WAND);
+		long mirrLvl = IxvenexData.curLevel (InAppCons.PID_MIRROR);
 		long sum = heartLvl + wandLvl + mirrLvl;
 		if (sum <= 0) {
 			drop1 = -1;

@@ -108,7 +108,7 @@ public class StoreCoinsCell : MonoBehaviour
             textDetail.text = product.customTitle;
         }
 
-        if (product.productID == "ixvenex.coins.2x")
+        if (product.productID == InAppCons.PID_COINS_DOUBLE)
         {
             textMain.text = "Earn Double";
             textType.text = "in each game";
