@@ -238,19 +238,15 @@ public class GameBuilder : MonoBehaviour {
   
   bool ProcessDownloadedLangs(string textData) {
     Debug.Log ("Langs read: " + textData);
-    // 1.
     listDataLangs = JsonUtility.FromJson<LanguageModel.Root> (textData);
     if (listDataLangs == null) {
       return false;
     }
     
-    // 2.
     LanguageModel.cachedData = listDataLangs;
     
-    // 3.
     SetupLanguageUIPostDownload ();
     
-    // 4.
     return true;
   }
   
@@ -292,10 +288,8 @@ public class GameBuilder : MonoBehaviour {
     } catch {
       Debug.Log ("eraSelected Language Error");
     }
-    // 1.
     LanguageModel.selData = rowObj;
     
-    // 2.
     this.curRestState = GBRestState.ERA_API;
   }
   
@@ -309,7 +303,6 @@ public class GameBuilder : MonoBehaviour {
     foreach (Transform child in this.scrollEra.transform)
       GameObject.Destroy(child.gameObject);
     UpdateLoadingStatus (true);
-    // 0.
     string url = CrudUtil.GENERAL (EraModel.APIPATH_LANGUAGE + "/" + LanguageModel.selData.id);
     DateTime start_date = DateTime.UtcNow;
     string random =  "585850e1ac051";
@@ -373,16 +366,13 @@ public class GameBuilder : MonoBehaviour {
   }
   
   bool ProcessDownloadedEras(string textData) {
-    // 1.
     listDataEras = JsonUtility.FromJson<EraModel.Root> (textData);
     if (listDataEras == null) {
       return false;
     }
 
-    // 2.
     ProcessEras (listDataEras);
 
-    // 3.
     return true;
   }
   
@@ -433,7 +423,6 @@ public class GameBuilder : MonoBehaviour {
     foreach (Transform child in this.scrollTopic.transform)
       GameObject.Destroy(child.gameObject);
     UpdateLoadingStatus (true);
-    // 0.
     string url = CrudUtil.GENERAL (TopicModel.buildFetchApi());
     DateTime start_date = DateTime.UtcNow;
     string random =  "585850e1ac051";
@@ -469,13 +458,11 @@ public class GameBuilder : MonoBehaviour {
   }
   
   bool ProcessDownloadedTopics(string textData) {
-    // 1.
     listDataTopics = JsonUtility.FromJson<TopicModel.Root> (textData);
     if (listDataTopics == null) {
       return false;
     }
     
-    // 2.
     foreach (TopicModel.Branch item in listDataTopics.topics) {
       TopicModel.Branch rowObj = item;
       GameObject newItem = Instantiate(prefabTopic);
@@ -492,7 +479,6 @@ public class GameBuilder : MonoBehaviour {
     }
     ChangeState (GBState.SELECT_TOPIC);
     
-    // 3.
     return true;
   }
   
@@ -508,10 +494,8 @@ public class GameBuilder : MonoBehaviour {
     } catch {
       Debug.Log ("topicSelected Analytics Error");
     }
-    // 1.
     TopicModel.selData = rowObj;
     
-    // 2.
     QuizMain.Show ();
   }
   
