@@ -328,22 +328,22 @@ public class QuizMain : MonoBehaviour {
 
                 QnsModel.Branch qnBranch = myListData.questions[qnIndex];
                 if (qnBranch.selectedOption == 10) {
-                    Transform tBtn = getButtonIndex(qnBranch.correctOptionId);
+                    Transform tBtn = getButtonAt(qnBranch.correctOptionId);
 					if (tBtn != null) {
 						base.StartCoroutine (FlashButton (tBtn, wrongAnsCol));
 					}
 				} else if (qnBranch.correctOptionId == qnBranch.selectedOption) {
-                    Transform tBtn = getButtonIndex (qnBranch.selectedOption);
+                    Transform tBtn = getButtonAt (qnBranch.selectedOption);
 					if (tBtn != null) {
 						AddCoinsEarnedInCurQuestion();
 						base.StartCoroutine (FlashButton (tBtn, correctCol));
 					}
 				} else {
-                    Transform tBtnC = getButtonIndex(qnBranch.correctOptionId);
+                    Transform tBtnC = getButtonAt(qnBranch.correctOptionId);
 					if (tBtnC != null) {
 						base.StartCoroutine (FlashButton (tBtnC, correctCol));
 					}
-                    Transform tBt = getButtonIndex(qnBranch.selectedOption);
+                    Transform tBt = getButtonAt(qnBranch.selectedOption);
 					if (tBt != null) {
 						base.StartCoroutine (FlashButton (tBt, wrongCol));
 					}
@@ -541,7 +541,7 @@ public class QuizMain : MonoBehaviour {
         textEffect.transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
     }
 
-	Transform getButtonIndex(int index){
+	Transform getButtonAt(int index){
 		switch (index){
 		case 0:
 			return this.btn1;
